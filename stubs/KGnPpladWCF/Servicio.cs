@@ -25,7 +25,7 @@ namespace KGnPpladWCF
         static void Main(string[] args)
         {
             ServiceHost lhost = Abrir(int.Parse(args[0]));
-            Console.WriteLine("Escuchando en " + lhost.Description.Endpoints[0].Address);
+            Console.WriteLine("Sustituto del servidor de aplicaciones, escuchando en " + lhost.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
