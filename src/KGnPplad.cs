@@ -34,8 +34,8 @@ namespace KGnPpladBD
 
         #region "Metodos para el Softcontrol"
         /// <summary>
-        /// On CommunicationException or TimeoutException the channel is rebuilt, login is replayed
-        /// and the call is repeated once; a second failure leaves this method unwrapped.
+        /// On CommunicationException or TimeoutException the channel is rebuilt and login is replayed,
+        /// but the delta is not resent, as the server may have applied it; the caller gets a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -49,18 +49,15 @@ namespace KGnPpladBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException cex)
             {
-                // The retry resends the same Delta and OwnerData.
                 InicializaServer();
-                object lobj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return lobj == null ? DBNull.Value : lobj;
+                throw new COMException(cex.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
                 InicializaServer();
-                object lobj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return lobj == null ? DBNull.Value : lobj;
+                throw new COMException(tex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -293,10 +290,9 @@ namespace KGnPpladBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin returns 1 for a failed login here, and that raises the service's error
-            // text; on a second connection failure ProgramLogin returns 0, so no exception is
-            // raised and the retry that follows hits the new channel.
-            if (ProgramLogin(g_data_in,out g_data_out, out g_Txterror)==1)
+            // ProgramLogin returns 1 for a failed login here, and on a second connection failure 0
+            // with the integer 0 as its data; either raises its error text.
+            if (ProgramLogin(g_data_in,out g_data_out, out g_Txterror)==1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -304,10 +300,12 @@ namespace KGnPpladBD
 
         /// <summary>
         /// Stores the arguments so a later reconnect can rebuild the channel; the previous channel
-        /// is replaced without being closed.
+        /// is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
 
             g_valueA = valueA;
             g_valueB = valueB;
@@ -523,8 +521,8 @@ namespace KGnPpladBD
         }
 
         /// <summary>
-        /// pDataIN must be object[]; on a lost connection or timeout the login is replayed and the
-        /// SQL is sent once more.
+        /// pDataIN must be object[]; on a lost connection or timeout the login is replayed, but the
+        /// SQL is not sent once more, as the server may have run it; the caller gets a COMException.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -540,23 +538,15 @@ namespace KGnPpladBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException )
+            catch (CommunicationException cex)
             {
                 InicializaServer();
-                object[] lvarData = (object[])pDataIN;
-                object[] lvarDataRet;
-                int lintResult = com.EjecutarSQL(lvarData, out lvarDataRet, out pStError);
-                pDataOUT = lvarDataRet;
-                return lintResult;
+                throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException cex)
             {
                 InicializaServer();
-                object[] lvarData = (object[])pDataIN;
-                object[] lvarDataRet;
-                int lintResult = com.EjecutarSQL(lvarData, out lvarDataRet, out pStError);
-                pDataOUT = lvarDataRet;
-                return lintResult;
+                throw new COMException(cex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

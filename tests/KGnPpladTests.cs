@@ -155,6 +155,12 @@ namespace KGnPpladBD.Tests
             lvarParams = DBNull.Value;
             lvarResult = (object[])g_kgn.AS_GetRecords("Empleados", -1, out lintRecs, 0, "SELECT", ref lvarParams, ref lvarOwner);
             Assert.Equal(new object[] { "" }, lvarResult[2]);
+
+            // A delta whose answer is lost is not resent after the reconnect.
+            Reiniciar();
+            Assert.Throws<COMException>(() => g_kgn.AS_ApplyUpdates("Perdido", "delta", 0, out lintRecs, ref lvarOwner));
+            g_kgn.AS_GetRecords("Perdido", -1, out lintRecs, 0, "SELECT", ref lvarParams, ref lvarOwner);
+            Assert.Equal(0, lintRecs);
         }
 
         [Fact]
@@ -193,6 +199,8 @@ namespace KGnPpladBD.Tests
             Reiniciar();
             object lvarDataOut;
             string lstrError;
+            // The statement is not sent again; the rebuilt channel answers the next one.
+            Assert.Throws<COMException>(() => g_kgn.EjecutarSQL(new object[] { "SELECT 1" }, out lvarDataOut, out lstrError));
             Assert.Equal(0, g_kgn.EjecutarSQL(new object[] { "SELECT 1" }, out lvarDataOut, out lstrError));
             Assert.Equal("juan", ((object[])lvarDataOut)[0]);
 
