@@ -156,7 +156,7 @@ namespace KGnPpladBD.Tests
             lvarResult = (object[])g_kgn.AS_GetRecords("Empleados", -1, out lintRecs, 0, "SELECT", ref lvarParams, ref lvarOwner);
             Assert.Equal(new object[] { "" }, lvarResult[2]);
 
-            // A delta whose answer is lost is not resent after the reconnect.
+            // A delta sent on a lost connection is not resent after the reconnect.
             Reiniciar();
             Assert.Throws<COMException>(() => g_kgn.AS_ApplyUpdates("Perdido", "delta", 0, out lintRecs, ref lvarOwner));
             g_kgn.AS_GetRecords("Perdido", -1, out lintRecs, 0, "SELECT", ref lvarParams, ref lvarOwner);
