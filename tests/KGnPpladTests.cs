@@ -57,7 +57,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job15_FallasLleganComoCOMException()
+        public void FallasLleganComoCOMException()
         {
             Assert.Throws<COMException>(() => new KGnPplad().BuscarFechaServidor());
             Login();
@@ -66,13 +66,13 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job01_04_SetAppserverConectaYBuscarFechaServidor()
+        public void SetAppserverConectaYBuscarFechaServidor()
         {
             Assert.InRange(g_kgn.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
 
         [Fact]
-        public void Job02_ProgramLogin()
+        public void ProgramLogin()
         {
             object lvarDataOut;
             string lstrError;
@@ -89,7 +89,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job03_Generic()
+        public void Generic()
         {
             Login();
             object lvarDataOut;
@@ -100,14 +100,14 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job05_ActualizarSalidas()
+        public void ActualizarSalidas()
         {
             Login();
             Assert.Contains("ActualizarSalidas [P001]", Salida(() => g_kgn.ActualizarSalidas("P001")));
         }
 
         [Fact]
-        public void Job06_BuscarPathProgramaArreglo()
+        public void BuscarPathProgramaArreglo()
         {
             Login();
             object lvarDataOut;
@@ -116,14 +116,14 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job07_GenerarRMT()
+        public void GenerarRMT()
         {
             Login();
             Assert.Equal(3, g_kgn.GenerarRMT(new object[] { 1, 2, 3 }));
         }
 
         [Fact]
-        public void Job08_09_AsignaEmpresaYEjecutarSQL()
+        public void AsignaEmpresaYEjecutarSQL()
         {
             Login();
             g_kgn.AsignaEmpresa(new object[] { "E01" });
@@ -137,7 +137,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job10_11_AS_ApplyUpdatesYAS_GetRecords()
+        public void AS_ApplyUpdatesYAS_GetRecords()
         {
             Login();
             int lintRecs;
@@ -164,7 +164,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job12_AS_GetProviderNamesYAS_GetParams()
+        public void AS_GetProviderNamesYAS_GetParams()
         {
             Login();
             int lintErrores;
@@ -175,7 +175,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job13_AS_DataRequestAS_RowRequestAS_Execute()
+        public void AS_DataRequestAS_RowRequestAS_Execute()
         {
             Login();
             Assert.Equal(new object[] { "" }, g_kgn.AS_DataRequest("Cargos", DBNull.Value));
@@ -193,7 +193,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job14_ReconectaYRepiteElLogin()
+        public void ReconectaYRepiteElLogin()
         {
             Login();
             Reiniciar();
@@ -212,7 +212,7 @@ namespace KGnPpladBD.Tests
         }
 
         [Fact]
-        public void Job16_Dispose()
+        public void DisposeCierraElCanal()
         {
             g_kgn.Dispose();
             Assert.Throws<COMException>(() => g_kgn.BuscarFechaServidor());
