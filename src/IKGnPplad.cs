@@ -15,7 +15,7 @@ namespace KGnPpladBD
         /// Must be called before any other member, since it creates the service channel that they
         /// all use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

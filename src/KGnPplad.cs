@@ -276,8 +276,8 @@ namespace KGnPpladBD
 
         #endregion
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         object g_data_in;
         object g_data_out;
@@ -289,7 +289,7 @@ namespace KGnPpladBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // ProgramLogin returns 1 for a failed login here, and on a second connection failure 0
             // with the integer 0 as its data; either raises its error text.
             if (ProgramLogin(g_data_in,out g_data_out, out g_Txterror)==1 || g_data_out is int)
@@ -302,14 +302,14 @@ namespace KGnPpladBD
         /// Stores the arguments so a later reconnect can rebuild the channel; the previous channel
         /// is aborted before it is replaced.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
 
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKGnPpladWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new ServiceWrapper<IKGnPpladWCF>(pStServidor, pStPuerto).Channel;
 
 
         }

@@ -8,17 +8,17 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the session channel to the application server: net.tcp://{valueA}:{valueB}/{contract
-    /// name without its leading I}, valueA being the server's host and valueB its port.
+    /// Builds the session channel to the application server: net.tcp://{servidor}:{puerto}/{contract
+    /// name without its leading I}, servidor being the server's host and puerto its port.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> lfactory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1)));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name.Substring(1)));
             KnownTypesOperationBehavior.Aplicar(lfactory.Endpoint);
             Channel = lfactory.CreateChannel();
         }
