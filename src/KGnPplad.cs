@@ -333,18 +333,18 @@ namespace KGnPpladBD
             {
                 throw new COMException(fex.Message);
             }
-            catch (CommunicationException fex)
+            catch (CommunicationException cex)
             {
                 // Connection and timeout failures do not throw; they return 0 with the message in
                 // p_txtError and p_data_out set to the integer 0, not an array.
                 p_data_out = 0;
-                p_txtError = fex.Message;
+                p_txtError = cex.Message;
                 return 0;
             }
-            catch (TimeoutException fex)
+            catch (TimeoutException tex)
             {
                 p_data_out = 0;
-                p_txtError = fex.Message;
+                p_txtError = tex.Message;
                 return 0;
             }
             catch (Exception ex)
