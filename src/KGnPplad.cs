@@ -408,9 +408,9 @@ namespace KGnPpladBD
             {
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException cex)
+            catch (TimeoutException tex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -432,9 +432,9 @@ namespace KGnPpladBD
             {
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException cex)
+            catch (TimeoutException tex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -459,9 +459,9 @@ namespace KGnPpladBD
             {
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException cex)
+            catch (TimeoutException tex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -485,9 +485,9 @@ namespace KGnPpladBD
             {
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException cex)
+            catch (TimeoutException tex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -510,9 +510,9 @@ namespace KGnPpladBD
             {
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException cex)
+            catch (TimeoutException tex)
             {
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -543,10 +543,10 @@ namespace KGnPpladBD
                 InicializaServer();
                 throw new COMException(cex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException cex)
+            catch (TimeoutException tex)
             {
                 InicializaServer();
-                throw new COMException(cex.GetType().FullName + "  " + Message);
+                throw new COMException(tex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
