@@ -3,7 +3,6 @@ using System;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
 using KactusDiscovery;
-using System.ServiceModel.Channels;
 
 
 namespace KGnPpladBD
@@ -371,7 +370,7 @@ namespace KGnPpladBD
 
             try
             {
-                object[] lvarDataOUT = null;
+                object[] lvarDataOUT;
                 int lintResult = com.Generic(lvarData, out lvarDataOUT);
                 pDataOUT = lvarDataOUT;
                 return lintResult;
@@ -447,7 +446,7 @@ namespace KGnPpladBD
             try
             {
                 object[] lvarArray = (object[])pArrPrograma;
-                object[] lvarDataOUT = null;
+                object[] lvarDataOUT;
                 com.BuscarPathProgramaArreglo(lvarArray, pStParams, pStTipUsua, pStCodUsua, out lvarDataOUT);
                 pDataOUT = lvarDataOUT;
             }
@@ -474,8 +473,7 @@ namespace KGnPpladBD
             try
             {
                 object[] lvarArray = (object[])pDataIN;
-                int lintResult = com.GenerarRMT(lvarArray);
-                return lintResult;
+                return com.GenerarRMT(lvarArray);
             }
             catch (FaultException fex)
             {
